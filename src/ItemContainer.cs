@@ -3,6 +3,7 @@ namespace ZenriVik
     using System;
     using System.Windows;
     using System.Windows.Controls;
+    using ZenriVik.Models;
 
     /// <summary>
     /// ListItem容器

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using ZenriVik.Resources;
 using ZenriVik.ViewModels;
 using Coding4Fun.Phone.Controls;
 

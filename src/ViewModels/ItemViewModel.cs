@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using System.Linq;
 using System.Net;
 using ZenriVik;
+using ZenriVik.Models;
 
 namespace ZenriVik.ViewModels
 {

@@ -5,6 +5,7 @@ using System.Net;
 using System.Xml.Linq;
 using System.IO;
 using System.ComponentModel;
+using ZenriVik.Models;
 
 
 namespace ZenriVik.ViewModels

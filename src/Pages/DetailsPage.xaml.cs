@@ -4,6 +4,7 @@ using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
 
 using ZenriVik.ViewModels;
+using ZenriVik.Models;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Phone.Tasks;
 using System.Windows.Controls;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace ZenriVik
+namespace ZenriVik.Models
 {
     /// <summary>
     /// 单项

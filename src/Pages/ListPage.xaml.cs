@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using ZenriVik.ViewModels;
+using ZenriVik.Models;
 
 namespace ZenriVik
 {
