@@ -171,6 +171,8 @@ namespace ZenriVik
                     // ItemsSource is cleared first so that reassigning the same list instance
                     // makes the list box rebind.
                     this.ListBoxRecommendedItems.ItemsSource = null;
+                    // The view model appends each load, so the old entries go before the fresh one.
+                    App.RecommendedViewModel.RecommendedItemsList.Clear();
 
                     App.RecommendedViewModel.LoadItemsListData("http://www.catalog.example/Api/RecommendedItems.php");
 
@@ -244,6 +246,7 @@ namespace ZenriVik
                 {
                     // Cleared before reassignment so the same list instance is rebound.
                     this.ListBoxNewItems.ItemsSource = null;
+                    App.ListViewModel.ItemsList.Clear();
 
                     App.ListViewModel.LoadItemsListData("http://www.catalog.example/Api/Items.php");
 

@@ -32,7 +32,7 @@ namespace Phone
         /// <summary>Creates the app's Application subclass, raises Launching and shows the first page.</summary>
         public static void Launch(Assembly app)
         {
-            Frame = null; Prompt = null; Crash = null; PhotoChosen = null; Ended = false; Connected = true;
+            Frame = null; Prompt = null; Crash = null; PhotoChosen = null; Ended = false;
             Messages.Clear();
             Dispatcher.Main.Install();
             XElement manifest = XElement.Load(app.GetManifestResourceStream("WMAppManifest.xml"));

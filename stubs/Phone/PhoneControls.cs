@@ -67,7 +67,7 @@ namespace Microsoft.Phone.Controls
     public class PhoneApplicationFrame : ContentControl
     {
         internal readonly Stack<Tuple<PhoneApplicationPage, Uri>> BackStack = new Stack<Tuple<PhoneApplicationPage, Uri>>();
-        internal Uri CurrentSource;
+        public Uri CurrentSource { get; private set; }
 
         public PhoneApplicationFrame()
         {

@@ -91,7 +91,7 @@ namespace System.Windows
                 }
                 if (name.Contains("."))
                 {
-                    XNamespace ns = attribute.Name.Namespace == XNamespace.None ? xaml.Name.Namespace : attribute.Name.Namespace;
+                    XNamespace ns = attribute.Name.Namespace == XNamespace.None ? xaml.GetDefaultNamespace() : attribute.Name.Namespace;
                     string[] parts = name.Split('.');
                     MethodInfo setter = ResolveType(ns + parts[0]).GetMethod("Set" + parts[1], BindingFlags.Public | BindingFlags.Static);
                     Type valueType = setter.GetParameters()[1].ParameterType;

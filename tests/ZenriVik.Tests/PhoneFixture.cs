@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,9 +18,18 @@ namespace ZenriVik.Tests
             return port;
         }
 
-        public static void Launch()
+        public static void Launch(bool connected = true)
         {
-            if (CatalogPort > 0) global::Phone.Device.Launch(typeof(App).Assembly);
+            global::Phone.Device.Network(connected && CatalogPort > 0);
+            global::Phone.Device.Launch(typeof(App).Assembly);
+        }
+
+        /// <summary>The lines of the screen that show list box NAME's entries.</summary>
+        public static string[] Entries(string name)
+        {
+            string[] lines = global::Phone.Device.Screen().Split(Environment.NewLine);
+            int start = Array.FindIndex(lines, l => l.StartsWith("listbox " + name + ":"));
+            return lines.Skip(start + 1).TakeWhile(l => l.StartsWith("  [")).ToArray();
         }
     }
 }
