@@ -32,6 +32,10 @@ namespace Phone
         /// <summary>Creates the app's Application subclass, raises Launching and shows the first page.</summary>
         public static void Launch(Assembly app)
         {
+            // The earlier run's pages are gone with it: their lists follow no collection any more.
+            if (Frame != null)
+                foreach (PhoneApplicationPage page in Frame.BackStack.Select(e => e.Item1).Concat(new[] { Page }).Where(p => p != null))
+                    TearDown(page);
             Frame = null; Prompt = null; Crash = null; PhotoChosen = null; Ended = false;
             Messages.Clear();
             Dispatcher.Main.Install();
@@ -45,6 +49,12 @@ namespace Phone
                 Frame.Navigate(new Uri("/" + first, UriKind.Relative));
             });
             Settle();
+        }
+
+        static void TearDown(FrameworkElement element)
+        {
+            if (element is ListBox) ((ListBox)element).ItemsSource = null;
+            foreach (FrameworkElement child in element.VisualChildren.ToList()) TearDown(child);
         }
 
         /// <summary>Runs an action on the UI thread; an exception the app leaves unhandled closes it.</summary>
@@ -99,7 +109,12 @@ namespace Phone
             return found;
         }
 
-        public static void Tap(string name, int index) { ListBox list = Find<ListBox>(name); Do(() => list.SelectedIndex = index); }
+        public static void Tap(string name, int index)
+        {
+            ListBox list = Find<ListBox>(name);
+            if (index < 0 || index >= list.Entries.Count) throw new ArgumentException("No entry " + index + " in " + name);
+            Do(() => list.SelectedIndex = index);
+        }
         public static void Click(string name) { ButtonBase button = Find<ButtonBase>(name); Do(button.PerformClick); }
 
         public static void AppBar(string text)
