@@ -33,6 +33,7 @@ namespace ZenriVik
         public DetailsPage()
         {
             InitializeComponent();
+            p.Completed += AboutPrompt_Completed;
 
             // This runs every time a new DetailsPage is constructed, not only on the first visit.
             App.CateContentViewModel.LoadCateContentXmlData("http://www.wallpaper-site.example/Xml/Items.xml");
@@ -82,8 +83,8 @@ namespace ZenriVik
             {
                 if (this.NavigationContext.QueryString.TryGetValue("ID", out SelectedID))
                 {
-                    // Reloading after the pop-up closes appends to the same DetailItem collection
-                    // the page list is bound to.
+                    // Reloading after the pop-up closes replaces the contents of the same
+                    // DetailItem collection the page list is bound to.
                     this.ItemViewModel.LoadDetailItemData("http://www.wallpaper-site.example/Api/Item.php?ID=" + int.Parse(SelectedID));
                     this.IAC.ListBoxAbout.ItemsSource = this.ItemViewModel.DetailItem;
                 }

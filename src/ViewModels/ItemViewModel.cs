@@ -17,8 +17,8 @@ namespace ZenriVik.ViewModels
     {
         public ItemViewModel()
         {
-            // DetailItem is created once here and always appended to, so bindings that hold this
-            // collection see the items as they arrive.
+            // DetailItem is created once here and each completed load replaces its contents, so
+            // bindings that hold this collection see the items as they arrive.
             this.DetailItem = new ObservableCollection<ItemModel>();
         }
 
@@ -52,6 +52,7 @@ namespace ZenriVik.ViewModels
                 var ResendItems = from z in XElementData.Descendants("Item") orderby z.Element("Time").Value descending select z;
 
                 var n = ResendItems.Count();
+                this.DetailItem.Clear();
                 foreach (var x in ResendItems)
                 {   
                     // A missing element gives a null reference, and a non-numeric value makes

@@ -187,6 +187,8 @@ namespace Phone
             }
             lines.AddRange(Messages.Select(m => "message: " + m));
             Messages.Clear();
+            if (PhotoChosen != null) lines.Add("photo chooser: " + PhotoChosen);
+            PhotoChosen = null;
             if (Crash != null) lines.Add("unhandled exception: " + Crash.GetType().Name + ": " + Crash.Message);
             if (Ended) lines.Add("app closed");
             return string.Join(Environment.NewLine, lines) + Environment.NewLine;
