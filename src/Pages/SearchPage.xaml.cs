@@ -152,6 +152,19 @@ namespace ZenriVik.Pages
 
 
         /// <summary>
+        /// Hooks the list's scroll states once: the ScrollViewer, then the "ScrollStates" group of
+        /// its first child.
+        /// </summary>
+        private void ListBoxItems_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_isHookedScrollEvents) return;
+            _scrollViewer = FindVisualChild<ScrollViewer>(this.ListBoxItems);
+            VisualStateGroup visualStateGroup = FindVisualState(VisualTreeHelper.GetChild(_scrollViewer, 0) as FrameworkElement, "ScrollStates");
+            visualStateGroup.CurrentStateChanged += visualStateGroup_CurrentStateChanged;
+            _isHookedScrollEvents = true;
+        }
+
+        /// <summary>
         /// Runs when scrolling stops. _scrollViewer must already be assigned, because it is
         /// dereferenced without a check.
         /// </summary>
