@@ -24,18 +24,13 @@ namespace Com.MSN.Ads.WindowsPhone7.SDK.View
         public event PresentScreenHandler PresentScreenEvent;
         public event DismissScreenHandler DismissScreenEvent;
 
-        internal string PublisherId;
-        internal bool Failed;
-
         public void InitAd(Thickness margin, string publisherId)
         {
             Margin = margin;
-            PublisherId = publisherId;
         }
 
         public void LoadAd()
         {
-            Failed = true;
             if (AdFailedEvent != null) AdFailedEvent(ErrorCode.NoAd, this);
         }
     }

@@ -10,15 +10,10 @@ namespace Coding4Fun.Phone.Controls
 
     public class PopUpEventArgs<T, TPopUpResult> : EventArgs
     {
-        public T Result { get; set; }
         public TPopUpResult PopUpResult { get; set; }
-        public Exception Error { get; set; }
     }
 
-    public class RoundButton : Button
-    {
-        public System.Windows.Media.ImageSource ImageSource { get; set; }
-    }
+    public class RoundButton : Button { }
 
     public class ProgressOverlay : ContentControl
     {

@@ -32,7 +32,6 @@ namespace System.Windows.Controls
         protected override void InsertItem(int index, UIElement item) { base.InsertItem(index, item); owner.AttachChild(item); }
         protected override void RemoveItem(int index) { owner.DetachChild(this[index]); base.RemoveItem(index); }
         protected override void ClearItems() { foreach (UIElement item in this) owner.DetachChild(item); base.ClearItems(); }
-        protected override void SetItem(int index, UIElement item) { owner.DetachChild(this[index]); base.SetItem(index, item); owner.AttachChild(item); }
     }
 
     public class Control : FrameworkElement
@@ -40,7 +39,6 @@ namespace System.Windows.Controls
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
         public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
     }
 
     [ContentProperty("Content")]
@@ -100,27 +98,16 @@ namespace System.Windows.Controls
         public GridLength Height { get; set; }
     }
 
-    public class ColumnDefinition
-    {
-        public GridLength Width { get; set; }
-    }
-
     public class Grid : Panel
     {
         public static readonly DependencyProperty RowProperty =
             DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), new PropertyMetadata(0));
-        public static readonly DependencyProperty ColumnProperty =
-            DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), new PropertyMetadata(0));
 
         public List<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
-        public List<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
 
         public static void SetRow(FrameworkElement element, int value) { element.SetValue(RowProperty, value); }
         public static int GetRow(FrameworkElement element) { return (int)element.GetValue(RowProperty); }
-        public static void SetColumn(FrameworkElement element, int value) { element.SetValue(ColumnProperty, value); }
     }
-
-    public class Border : ContentControl { }
 
     public class Image : FrameworkElement
     {
@@ -131,8 +118,6 @@ namespace System.Windows.Controls
     public class TextBlock : FrameworkElement
     {
         public string Text { get; set; }
-        public TextWrapping TextWrapping { get; set; }
-        public double FontSize { get; set; }
     }
 
     public class TextBox : Control
@@ -226,7 +211,6 @@ namespace System.Windows.Controls
             ScrollViewer.ItemsHost.Children.Insert(index, entry);
         }
 
-        internal IList<object> Items { get { return items; } }
         internal IList<UIElement> Entries { get { return ScrollViewer.ItemsHost.Children; } }
 
         int selectedIndex = -1;

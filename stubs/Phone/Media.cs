@@ -91,16 +91,11 @@ namespace System.Windows.Media.Animation
 {
     public enum EasingMode { EaseOut, EaseIn, EaseInOut }
 
-    public interface IEasingFunction
-    {
-        double Ease(double normalizedTime);
-    }
+    public interface IEasingFunction { }
 
     public class ExponentialEase : IEasingFunction
     {
         public EasingMode EasingMode { get; set; }
-        public double Exponent { get; set; } = 2;
-        public double Ease(double normalizedTime) { return normalizedTime; }
     }
 
     public abstract class Timeline : DependencyObject

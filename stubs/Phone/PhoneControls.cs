@@ -14,8 +14,6 @@ using System.Windows.Threading;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Refresh }
-
     public class NavigationEventArgs : EventArgs
     {
         public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }

@@ -60,7 +60,6 @@ namespace System.Windows.Threading
         public override void Post(SendOrPostCallback d, object state) { dispatcher.BeginInvoke(() => d(state)); }
         public override void OperationStarted() { Interlocked.Increment(ref dispatcher.Outstanding); }
         public override void OperationCompleted() { Interlocked.Decrement(ref dispatcher.Outstanding); }
-        public override SynchronizationContext CreateCopy() { return new DispatcherSynchronizationContext(dispatcher); }
     }
 
     public class DispatcherTimer

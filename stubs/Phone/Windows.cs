@@ -73,10 +73,7 @@ namespace System.Windows
         }
     }
 
-    public enum Visibility { Visible, Collapsed }
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
-    public enum HorizontalAlignment { Left, Center, Right, Stretch }
-    public enum TextWrapping { NoWrap, Wrap }
 
     public struct Thickness
     {
@@ -132,8 +129,6 @@ namespace System.Windows
             get { return (double)GetValue(OpacityProperty); }
             set { SetValue(OpacityProperty, value); }
         }
-
-        public Visibility Visibility { get; set; }
     }
 
     public class FrameworkElement : UIElement
@@ -143,7 +138,6 @@ namespace System.Windows
         public double Height { get; set; } = double.NaN;
         public Thickness Margin { get; set; }
         public VerticalAlignment VerticalAlignment { get; set; }
-        public HorizontalAlignment HorizontalAlignment { get; set; }
         public Style Style { get; set; }
         public FrameworkElement Parent { get; private set; }
 
@@ -291,7 +285,6 @@ namespace System.Windows
             { "PhoneFontFamilyNormal", new Media.FontFamily("Segoe WP") },
             { "PhoneFontSizeNormal", 20.0 },
             { "PhoneForegroundBrush", new Media.SolidColorBrush() },
-            { "PhoneAccentBrush", new Media.SolidColorBrush() },
             { "PhoneTextNormalStyle", new Style() },
             { "PhoneTextTitle1Style", new Style() },
             { "PhoneTextTitle2Style", new Style() },
@@ -329,7 +322,6 @@ namespace System.Windows
 
     public class VisualStateChangedEventArgs : EventArgs
     {
-        public VisualState OldState { get; internal set; }
         public VisualState NewState { get; internal set; }
     }
 
@@ -341,7 +333,7 @@ namespace System.Windows
 
         internal void GoToState(string name)
         {
-            VisualStateChangedEventArgs args = new VisualStateChangedEventArgs { OldState = CurrentState, NewState = new VisualState { Name = name } };
+            VisualStateChangedEventArgs args = new VisualStateChangedEventArgs { NewState = new VisualState { Name = name } };
             CurrentState = args.NewState;
             if (CurrentStateChanged != null) CurrentStateChanged(this, args);
         }
