@@ -122,7 +122,7 @@ namespace System.Windows.Controls
 
     public class TextBox : Control
     {
-        public string Text { get; set; }
+        public string Text { get; set; } = "";
         public event RoutedEventHandler GotFocus;
 
         internal void Focus()

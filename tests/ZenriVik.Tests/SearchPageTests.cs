@@ -43,9 +43,11 @@ namespace ZenriVik.Tests
         {
             PhoneFixture.Launch();
             Device.Click("RoundButtonSearch");
+            Device.Click("RoundButtonSearch");
+            Assert.Equal(new[] { 24, 23, 22, 21, 20, 19 }, Shown());
+
             Device.Type("TextBoxKeyWord", "日落");
             Device.Type("TextBoxKeyWord", "");
-
             Device.Click("RoundButtonSearch");
 
             Assert.Equal("/Pages/SearchPage.xaml?Keyword=&NowPage=0&PerPage=6", Device.Frame.CurrentSource.OriginalString);
