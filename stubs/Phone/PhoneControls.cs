@@ -198,7 +198,6 @@ namespace Microsoft.Phone.Tasks
     public class PhotoResult : TaskEventArgs
     {
         public Stream ChosenPhoto { get; internal set; }
-        public string OriginalFileName { get; internal set; }
     }
 
     /// <summary>Returns at once; later, on the dispatcher, brings the newest picture of the phone.</summary>
@@ -214,8 +213,8 @@ namespace Microsoft.Phone.Tasks
                 FileInfo newest = folder.Exists ? folder.GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault() : null;
                 PhotoResult result = newest == null
                     ? new PhotoResult { TaskResult = TaskResult.Cancel }
-                    : new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = newest.OpenRead(), OriginalFileName = newest.FullName };
-                global::Phone.Device.PhotoChosen = result.OriginalFileName;
+                    : new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = newest.OpenRead() };
+                global::Phone.Device.PhotoChosen = newest == null ? null : newest.FullName;
                 if (Completed != null) Completed(this, result);
             });
         }

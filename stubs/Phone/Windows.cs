@@ -297,7 +297,7 @@ namespace System.Windows
         public static Deployment Current { get; } = new Deployment();
     }
 
-    public enum MessageBoxButton { OK, OKCancel }
+    public enum MessageBoxButton { OK }
     public enum MessageBoxResult { None, OK, Cancel }
 
     /// <summary>Shows its text on the phone's screen and answers OK.</summary>
