@@ -37,10 +37,10 @@ namespace ZenriVik
             lock (LoadArrayLock)
             {
                 LoadItems.Add(loadAction);
+                // Only the first queued action starts the chain. Later ones wait for item_Loaded
+                // of the one before them.
+                if (LoadItems.Count > 1) return;
             }
-            // Only the first queued action starts the chain. Later ones wait for item_Loaded of
-            // the one before them.
-            if (LoadItems.Count > 1) return;
             PopLoadAction();
         }
 
@@ -68,17 +68,22 @@ namespace ZenriVik
                         }
                         return;
                     }
+                    // The action stays at the head of the queue while it runs, so a push meanwhile
+                    // waits for it; item_Loaded removes it. If it throws, it stays there.
                     UILoadAction loadAction = LoadItems[0];
-                    loadAction(new RoutedEventHandler(item_Loaded));
-                    // The action is removed only after it has been invoked. If it throws, it stays
-                    // at the head of the queue.
-                    LoadItems.RemoveAt(0);
+                    loadAction(itemLoaded);
                 }
             });
         }
 
         private void item_Loaded(object sender, RoutedEventArgs e)
         {
+            // Loaded comes again whenever the item rejoins the tree; only the first ends its action.
+            ((FrameworkElement)sender).Loaded -= itemLoaded;
+            lock (LoadArrayLock)
+            {
+                LoadItems.RemoveAt(0);
+            }
             PopLoadAction();
         }
     }

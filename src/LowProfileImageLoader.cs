@@ -143,11 +143,12 @@ namespace ZenriVik
                     {
                         if (IsImageCached(pending.Uri))
                         {
-                            if (LoadCachedImage(pending.Uri) != null)
+                            var cachedStream = LoadCachedImage(pending.Uri);
+                            if (cachedStream != null)
                             {
                                 pendingCompletions.Enqueue(new PendingCompletion(pending.Image,
                                                                 pending.Uri,
-                                                                LoadCachedImage(pending.Uri)));
+                                                                cachedStream));
                             }
                         }
                         else
@@ -245,11 +246,12 @@ namespace ZenriVik
 
         private static string GetParsePath(String url)
         {
-            return url.Replace("://", "").Replace("/", "_");
+            return Uri.EscapeDataString(url);
         }
 
         /// <summary>
-        /// The cache key is a file under "Images" named from the full URI string.
+        /// The cache key is a file under "Images" named from the full URI string, escaped, so each
+        /// address has a name of its own that holds no path separator.
         /// </summary>
         private static bool IsImageCached(Uri u)
         {
@@ -310,6 +312,10 @@ namespace ZenriVik
                 }
                 catch (Exception)
                 {
+                    // A partly written file is removed, so it never counts as cached, and the
+                    // source is rewound for the decode that follows.
+                    if (isoFile.FileExists(path)) isoFile.DeleteFile(path);
+                    if (source.CanSeek) source.Seek(0, SeekOrigin.Begin);
                     return false;
                 }
             }

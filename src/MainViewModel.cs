@@ -58,7 +58,11 @@ namespace ZenriVik
         /// </summary>
         public void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
-            // e.Result throws when the download failed or was cancelled.
+            // On error nothing changes: both lists stay as they were and neither flag is set.
+            if (e.Error != null)
+            {
+                return;
+            }
             using (StreamReader reader = new StreamReader(e.Result))
             {
                 //读取Xml的字符串.

@@ -72,8 +72,8 @@ namespace ZenriVik.Pages
                     this.TextBoxKeyWord.Text = KeyWord;
                     NowPage = int.Parse(this.NavigationContext.QueryString["NowPage"]);
                     PerPage = int.Parse(this.NavigationContext.QueryString["PerPage"]);
-                    // The keyword is put into the request as received, without further encoding.
-                    parameters = "?Keyword=" + KeyWord + "&NowPage=" + NowPage + "&PerPage=" + PerPage;
+                    // The keyword is escaped, so its own & or = stay in it.
+                    parameters = "?Keyword=" + Uri.EscapeDataString(KeyWord) + "&NowPage=" + NowPage + "&PerPage=" + PerPage;
 
                     if (ListViewModel.IsDataLoaded == false)
                     {
@@ -185,13 +185,13 @@ namespace ZenriVik.Pages
                     try
                     {
                         KeyWord = ((object) this.NavigationContext.QueryString["Keyword"]).ToString();
-                        // The page sent is fixed at 1, and the load only runs while IsDataLoaded
-                        // is false.
-                        NowPage = 1;
                         PerPage = int.Parse(this.NavigationContext.QueryString["PerPage"]);
-                        parameters = "?Keyword=" + KeyWord + "&NowPage=" + NowPage + "&PerPage=" + PerPage;
+                        // The page after those loaded so far, which the view model appends. It is
+                        // asked for once the first page is in and while every page came back full.
+                        NowPage = ListViewModel.ListCount / PerPage;
+                        parameters = "?Keyword=" + Uri.EscapeDataString(KeyWord) + "&NowPage=" + NowPage + "&PerPage=" + PerPage;
 
-                        if (ListViewModel.IsDataLoaded == false)
+                        if (ListViewModel.IsDataLoaded == true && ListViewModel.ListCount % PerPage == 0)
                         {
                             //加载搜素结果
                             ListViewModel.LoadItemsListData("http://www.catalog.example/Api/SearchItems.php" + parameters);
@@ -249,7 +249,7 @@ namespace ZenriVik.Pages
                 NowPage = 0;
                 PerPage = 6;
 
-                NavigationService.Navigate(new Uri("/Pages/SearchPage.xaml?Keyword=" + KeyWord + "&NowPage=" + NowPage.ToString() + "&PerPage=" + PerPage.ToString(), UriKind.Relative));
+                NavigationService.Navigate(new Uri("/Pages/SearchPage.xaml?Keyword=" + Uri.EscapeDataString(KeyWord) + "&NowPage=" + NowPage.ToString() + "&PerPage=" + PerPage.ToString(), UriKind.Relative));
             }  
   
   

@@ -44,20 +44,23 @@ namespace ZenriVik.ViewModels
         }
 
         /// <summary>
-        /// e.Result throws when the download failed. Nothing here catches it, and neither does a
-        /// missing child element or a non-numeric ID or Sort.
+        /// A failed download changes nothing. A missing child element or a non-numeric ID or Sort
+        /// throws, and nothing here catches it.
         /// </summary>
         public void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                return;
+            }
             using (var sr = new StreamReader(e.Result))
             {
                 XElement main = XElement.Parse(sr.ReadToEnd());
 
-                // Orders by the constant string "ID", not by an element value, so items keep
-                // document order.
+                // Ordered by the number in ID.
                 var CateContentSubjects =
                 from CateContentItem in main.Descendants("Category")
-                orderby "ID" ascending
+                orderby int.Parse(CateContentItem.Element("ID").Value) ascending
                 select CateContentItem;
 
                 foreach (var CateContentItem in CateContentSubjects)

@@ -41,7 +41,11 @@ namespace ZenriVik.ViewModels
         }
         public void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
-            // e.Result throws when the download failed or was cancelled.
+            // On error nothing changes: DetailItem keeps what it holds.
+            if (e.Error != null)
+            {
+                return;
+            }
             using (StreamReader reader = new StreamReader(e.Result))
             {
                 String output = reader.ReadToEnd();

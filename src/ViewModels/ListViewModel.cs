@@ -57,7 +57,7 @@ namespace ZenriVik.ViewModels
                 // stay in the list.
                 XElement rss = XElement.Parse(streamReader.ReadToEnd());
                 var items = from Item in rss.Descendants("Item")
-                            orderby "Time" descending
+                            orderby Item.Element("Time").Value descending
                             select Item;
                 //解析XML <Item>
                 foreach (var Item in items)

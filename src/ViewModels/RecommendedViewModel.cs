@@ -44,19 +44,23 @@ namespace ZenriVik.ViewModels
         }
 
         /// <summary>
-        /// Reading e.Result throws if the request failed. Every integer field must be present and
-        /// parse, or the whole load stops with earlier items already added.
+        /// A failed request changes nothing. Every integer field must be present and parse, or the
+        /// whole load stops with earlier items already added.
         /// </summary>
         public void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                return;
+            }
             using (var sr = new StreamReader(e.Result))
             {
                 XElement main = XElement.Parse(sr.ReadToEnd());
 
-                // Orders by the literal "Time" rather than the element, so document order is kept.
+                // Newest first, by the Time element's text.
                 var ItemSubjects =
                 from Item in main.Descendants("Item")
-                orderby "Time" descending
+                orderby Item.Element("Time").Value descending
                 select Item;
 
                 foreach (var Item in ItemSubjects)

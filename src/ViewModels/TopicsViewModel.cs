@@ -50,19 +50,22 @@ namespace ZenriVik.ViewModels
         }
 
         /// <summary>
-        /// e.Result throws on a failed download, and a missing element or non-integer ID or Sort
-        /// throws here as well.
+        /// A failed download changes nothing. A missing element or non-integer ID or Sort throws.
         /// </summary>
         public void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                return;
+            }
             using (var sr = new StreamReader(e.Result))
             {
                 XElement main = XElement.Parse(sr.ReadToEnd());
 
-                // Orders by the constant "ID", so document order is kept.
+                // Ordered by the number in ID.
                 var Topicubjects =
                 from CateContentItem in main.Descendants("Topic")
-                orderby "ID" ascending
+                orderby int.Parse(CateContentItem.Element("ID").Value) ascending
                 select CateContentItem;
 
                 foreach (var Topicitem in Topicubjects)

@@ -21,7 +21,7 @@ namespace ZenriVik.Tests
             PhoneFixture.Launch();
             Device.Wait(2);
 
-            Assert.Equal(new[] { "海洋", "城市", "动物", "风景" }, App.CateContentViewModel.CateContentList.Select(c => c.TitleCN));
+            Assert.Equal(new[] { "风景", "动物", "城市", "海洋" }, App.CateContentViewModel.CateContentList.Select(c => c.TitleCN));
             Assert.Equal(8, PhoneFixture.Entries("ListBoxRecommendedItems").Length);
             Assert.StartsWith("  [0] image: 24x40 picture | text: 海滩星空", PhoneFixture.Entries("ListBoxNewItems")[0]);
             Assert.Equal("  [2] image: 32x32 picture | text: 蓝色", PhoneFixture.Entries("ListBoxTopics")[2]);
@@ -63,7 +63,7 @@ namespace ZenriVik.Tests
             Assert.IsType<Pages.SearchPage>(Device.Page);
             Device.Back();
 
-            Device.Tap("ListBoxCategories", 3);
+            Device.Tap("ListBoxCategories", 0);
             Assert.Equal("/Pages/ListPage.xaml?CategoryID=1&NowPage=0&PerPage=9", Device.Frame.CurrentSource.OriginalString);
             Assert.Equal("风景", ((CateContentModel)Device.Frame.DataContext).TitleCN);
             Device.Back();
@@ -132,6 +132,20 @@ namespace ZenriVik.Tests
 
             Assert.Equal("012", order);
             Assert.True(complete);
+
+            // A push while an action is still loading waits for it, and the queue ends after both.
+            TextBlock held = new TextBlock();
+            complete = false;
+            service.PushLoadAction(loaded => { order += 3; held.Loaded += loaded; });
+            Device.Settle();
+            service.PushLoadAction(loaded => { order += 4; TextBlock text = new TextBlock(); text.Loaded += loaded; root.Children.Add(text); });
+            Device.Settle();
+            Assert.Equal("0123", order);
+            Assert.False(complete);
+            root.Children.Add(held);
+            Device.Settle();
+            Assert.Equal("01234", order);
+            Assert.True(complete);
         }
 
         [Fact]
@@ -140,19 +154,24 @@ namespace ZenriVik.Tests
             PhoneFixture.Launch();
             Device.Wait(2);
             IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-            Assert.True(store.FileExists("Images/httpwww.catalog.example_Images_red_icon.png"));
+            Assert.True(store.FileExists("Images/http%3A%2F%2Fwww.catalog.example%2FImages%2Fred_icon.png"));
 
             // The catalogue has no such image: only the cache can show it.
             Uri uri = new Uri("http://www.catalog.example/Images/cached-only.png");
-            string cached = "Images/httpwww.catalog.example_Images_cached-only.png";
+            string cached = "Images/http%3A%2F%2Fwww.catalog.example%2FImages%2Fcached-only.png";
             using (IsolatedStorageFileStream file = store.OpenFile(cached, FileMode.Create))
                 file.Write(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Images", "red_s.png")));
-            Image image = new Image();
+            Image image = new Image(), elsewhere = new Image();
             LowProfileImageLoader.SetUriSource(image, uri);
+            // Another address, with its slash and underscore swapped, is not the cached one.
+            LowProfileImageLoader.SetUriSource(elsewhere, new Uri("http://www.catalog.example/Images_red/icon.png"));
             Device.Wait(1);
+            // The loader holds the cache file open no more.
+            using (store.OpenFile(cached, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             store.DeleteFile(cached);
 
             Assert.Equal(24, ((BitmapSource)image.Source).PixelWidth);
+            Assert.Null(elsewhere.Source);
         }
 
         [Fact]
@@ -182,6 +201,29 @@ namespace ZenriVik.Tests
 
             Assert.Equal(new[] { 22, 19, 16, 13, 10, 7, 4, 1 }, model.RecommendedItemsList.Select(i => i.ID));
             Assert.Equal(Enumerable.Range(16, 9).Reverse(), model.LatestItemsList.Select(i => i.ID));
+        }
+
+        [Fact]
+        public void A_failed_download_leaves_each_list_empty_and_the_app_running()
+        {
+            PhoneFixture.Launch();
+            const string missing = "http://www.catalog.example/Api/Missing.php";
+            ViewModels.CateContentViewModel categories = new ViewModels.CateContentViewModel();
+            ViewModels.TopicsViewModel topics = new ViewModels.TopicsViewModel();
+            ViewModels.RecommendedViewModel recommended = new ViewModels.RecommendedViewModel();
+            ViewModels.ItemViewModel details = new ViewModels.ItemViewModel();
+            MainViewModel main = new MainViewModel();
+
+            categories.LoadCateContentXmlData(missing);
+            topics.LoadTopicXmlData(missing);
+            recommended.LoadItemsListData(missing);
+            details.LoadDetailItemData(missing);
+            main.LoadItemsXmlData(missing);
+            Device.Settle();
+
+            Assert.Null(Device.Crash);
+            Assert.False(categories.IsDataLoaded || topics.IsDataLoaded || recommended.IsDataLoaded || main.IsDataLoadedR);
+            Assert.Empty(details.DetailItem);
         }
 
         /// <summary>The visual child at the path of child indexes.</summary>

@@ -19,7 +19,7 @@ namespace ZenriVik.Tests
         {
             PhoneFixture.Launch();
 
-            Device.Tap("ListBoxCategories", 3);
+            Device.Tap("ListBoxCategories", 0);
             Assert.Equal(new[] { 11, 10, 9, 8, 7, 6, 5, 4, 3 }, Shown(((ListPage)Device.Page).ListViewModel));
             Assert.Equal("  [0] image: http://www.imagesite.example/Images/green_s.png | text: 山谷薄雾", PhoneFixture.Entries("ListBoxItems")[0]);
             Device.AppBar("下一页");

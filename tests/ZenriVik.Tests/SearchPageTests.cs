@@ -31,7 +31,7 @@ namespace ZenriVik.Tests
             Device.Type("TextBoxKeyWord", "日落");
             Device.Click("RoundButtonSearch");
 
-            Assert.Equal("/Pages/SearchPage.xaml?Keyword=日落&NowPage=0&PerPage=6", Device.Frame.CurrentSource.OriginalString);
+            Assert.Equal("/Pages/SearchPage.xaml?Keyword=%E6%97%A5%E8%90%BD&NowPage=0&PerPage=6", Device.Frame.CurrentSource.OriginalString);
             Assert.Equal(new[] { 16, 6, 1 }, Shown());
             Assert.True(OverlayShown());
             Device.Wait(3);
@@ -55,21 +55,22 @@ namespace ZenriVik.Tests
         }
 
         [Fact]
-        public void Flicking_before_the_first_page_arrives_loads_page_one_too()
+        public void Each_flick_near_the_end_appends_the_page_after_those_shown()
         {
             PhoneFixture.Launch();
-            Device.Frame.Navigated += (s, e) =>
-            {
-                // The person flicks the list as soon as it shows, before the first page arrives.
-                if (e.Content is SearchPage)
-                    ((ListBox)((SearchPage)e.Content).FindName("ListBoxItems")).Loaded += (l, a) => Device.Scroll("ListBoxItems");
-            };
-
             Device.Frame.Navigate(new Uri("/Pages/SearchPage.xaml?Keyword=&NowPage=0&PerPage=6", UriKind.Relative));
             Device.Settle();
 
-            Assert.Equal(Enumerable.Range(13, 12), Shown().OrderBy(id => id));
-            Assert.Equal(12, PhoneFixture.Entries("ListBoxItems").Length);
+            Device.Scroll("ListBoxItems");
+            Device.Scroll("ListBoxItems");
+            Assert.Equal(Enumerable.Range(7, 18).Reverse(), Shown());
+            Device.Tap("ListBoxItems", 0);
+            Device.Back();
+            Device.Scroll("ListBoxItems");
+            Device.Scroll("ListBoxItems");
+
+            Assert.Equal(Enumerable.Range(1, 24).Reverse(), Shown());
+            Assert.Equal(24, PhoneFixture.Entries("ListBoxItems").Length);
         }
 
         [Fact]
