@@ -77,13 +77,10 @@ namespace ZenriVik
                     // user the network cannot be reached and to check the connection.
                     throw new Exception("无法连接网络。请检查您的网络连接。");
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
@@ -148,13 +145,10 @@ namespace ZenriVik
                 {
                     throw new Exception("无法连接网络。请检查您的网络连接。");
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
@@ -182,13 +176,10 @@ namespace ZenriVik
                 {
                     throw new Exception("无法连接网络。请检查您的网络连接。");
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
@@ -215,13 +206,10 @@ namespace ZenriVik
                 {
                     throw new Exception("无法连接网络。请检查您的网络连接。");
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
@@ -256,13 +244,10 @@ namespace ZenriVik
                 {
                     throw new Exception("无法连接网络。请检查您的网络连接。");
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
@@ -289,13 +274,10 @@ namespace ZenriVik
                 {
                     throw new Exception("无法连接网络。请检查您的网络连接。");
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 

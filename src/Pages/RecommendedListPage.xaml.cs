@@ -64,13 +64,10 @@ namespace ZenriVik
                 }
 
                 this.ListBoxItems.ItemsSource = ListViewModel.ItemsList;
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 

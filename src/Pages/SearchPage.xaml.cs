@@ -99,13 +99,10 @@ namespace ZenriVik.Pages
                 {
                     this.progressOverlay.Hide();
                 }
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
@@ -250,13 +247,10 @@ namespace ZenriVik.Pages
                 PerPage = 6;
 
                 NavigationService.Navigate(new Uri("/Pages/SearchPage.xaml?Keyword=" + Uri.EscapeDataString(KeyWord) + "&NowPage=" + NowPage.ToString() + "&PerPage=" + PerPage.ToString(), UriKind.Relative));
-            }  
-  
-  
-  
-            catch (Exception exception)  
-            {  
-                MessageBox.Show(MessagePub.GetMessage(exception));  
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(MessagePub.GetMessage(exception));
             }
         }
 
