@@ -89,12 +89,12 @@ namespace ZenriVik
                         CotePixels = int.Parse(y.Element("CotePixels").Value),
                         CoteContent = int.Parse(y.Element("CoteContent").Value),
                         Topic = int.Parse(y.Element("Topic").Value),
-                        Title = y.Element("Title").Value.ToString(),
-                        ImageURL = y.Element("ImageURL").Value.ToString(),
-                        ImageThumbURL = y.Element("ImageThumbURL").Value.ToString(),
+                        Title = y.Element("Title").Value,
+                        ImageURL = y.Element("ImageURL").Value,
+                        ImageThumbURL = y.Element("ImageThumbURL").Value,
                         Recommended = int.Parse(y.Element("Recommended").Value),
                         Sort = int.Parse(y.Element("Sort").Value),
-                        Time = y.Element("Time").Value.ToString(),
+                        Time = y.Element("Time").Value,
                     }
                     );
                 }
@@ -113,12 +113,12 @@ namespace ZenriVik
                         CotePixels = int.Parse(y.Element("CotePixels").Value),
                         CoteContent = int.Parse(y.Element("CoteContent").Value),
                         Topic = int.Parse(y.Element("Topic").Value),
-                        Title = y.Element("Title").Value.ToString(),
-                        ImageURL = y.Element("ImageURL").Value.ToString(),
-                        ImageThumbURL = y.Element("ImageThumbURL").Value.ToString(),
+                        Title = y.Element("Title").Value,
+                        ImageURL = y.Element("ImageURL").Value,
+                        ImageThumbURL = y.Element("ImageThumbURL").Value,
                         Recommended = int.Parse(y.Element("Recommended").Value),
                         Sort = int.Parse(y.Element("Sort").Value),
-                        Time = y.Element("Time").Value.ToString(),
+                        Time = y.Element("Time").Value,
                     }
                     );
                 }

@@ -137,7 +137,7 @@ namespace ZenriVik
                 MediaLibrary library = new MediaLibrary();
                 // The title is fixed by the caller, so every save uses the same file name,
                 // MediaLibraryImage.jpg.
-                string filename = string.Format(title + ".jpg");
+                string filename = title + ".jpg";
                 library.SavePicture(filename, stream);             
                 MessageBox.Show("已经保存到您手机的媒体库！", "完成", MessageBoxButton.OK);
 

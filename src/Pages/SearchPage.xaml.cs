@@ -181,7 +181,7 @@ namespace ZenriVik.Pages
 
                     try
                     {
-                        KeyWord = ((object) this.NavigationContext.QueryString["Keyword"]).ToString();
+                        KeyWord = this.NavigationContext.QueryString["Keyword"];
                         PerPage = int.Parse(this.NavigationContext.QueryString["PerPage"]);
                         // The page after those loaded so far, which the view model appends. It is
                         // asked for once the first page is in and while every page came back full.

@@ -112,7 +112,7 @@ namespace ZenriVik
             // The selected item is handed to the next page through the root visual's DataContext
             // as well as through the ID in the URI.
             FrameworkElement fe = System.Windows.Application.Current.RootVisual as FrameworkElement;
-            fe.DataContext = (ItemModel)ListBoxItems.SelectedItem;
+            fe.DataContext = ListBoxItems.SelectedItem;
             ListBoxItems.SelectedIndex = -1;
         }
 

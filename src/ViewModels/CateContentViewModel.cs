@@ -68,9 +68,9 @@ namespace ZenriVik.ViewModels
                     CateContentList.Add(new CateContentModel
                     {
                         ID = int.Parse(CateContentItem.Element("ID").Value),
-                        TitleCN = CateContentItem.Element("TitleCN").Value.ToString(),
-                        TitleEN = CateContentItem.Element("TitleEN").Value.ToString(),
-                        ImageURL = CateContentItem.Element("ImageURL").Value.ToString(),
+                        TitleCN = CateContentItem.Element("TitleCN").Value,
+                        TitleEN = CateContentItem.Element("TitleEN").Value,
+                        ImageURL = CateContentItem.Element("ImageURL").Value,
                         Sort = int.Parse(CateContentItem.Element("Sort").Value)
                     });
                 }

@@ -66,16 +66,16 @@ namespace ZenriVik.ViewModels
                     {
                         ID = int.Parse(x.Element("ID").Value),
                         CotePixels = int.Parse(x.Element("CotePixels").Value),
-                        CotePixelsTitle = x.Element("CotePixelsTitle").Value.ToString(),
+                        CotePixelsTitle = x.Element("CotePixelsTitle").Value,
                         CoteContent = int.Parse(x.Element("CoteContent").Value),
-                        CoteContentTitle = x.Element("CoteContentTitle").Value.ToString(), 
+                        CoteContentTitle = x.Element("CoteContentTitle").Value, 
                         Topic = int.Parse(x.Element("Topic").Value),
-                        Title = x.Element("Title").Value.ToString(),
-                        ImageURL = x.Element("ImageURL").Value.ToString(),
-                        ImageThumbURL = x.Element("ImageThumbURL").Value.ToString(),
+                        Title = x.Element("Title").Value,
+                        ImageURL = x.Element("ImageURL").Value,
+                        ImageThumbURL = x.Element("ImageThumbURL").Value,
                         Recommended = int.Parse(x.Element("Recommended").Value),
                         Sort = int.Parse(x.Element("Sort").Value),
-                        Time = x.Element("Time").Value.ToString(),
+                        Time = x.Element("Time").Value,
                     }
                     );
                 }

@@ -68,12 +68,12 @@ namespace ZenriVik.ViewModels
                         CotePixels = int.Parse(Item.Element("CotePixels").Value),
                         CoteContent = int.Parse(Item.Element("CoteContent").Value),
                         Topic = int.Parse(Item.Element("Topic").Value),
-                        Title = (Item.Element("Title").Value).ToString(),
-                        ImageURL = (Item.Element("ImageURL").Value).ToString(),
-                        ImageThumbURL = (Item.Element("ImageThumbURL").Value).ToString(),
+                        Title = Item.Element("Title").Value,
+                        ImageURL = Item.Element("ImageURL").Value,
+                        ImageThumbURL = Item.Element("ImageThumbURL").Value,
                         Recommended = int.Parse(Item.Element("Recommended").Value),
                         Sort = int.Parse(Item.Element("Sort").Value),
-                        Time = (Item.Element("Time").Value).ToString()
+                        Time = Item.Element("Time").Value
                     });
                 }
                 // Counts items from all loads so far, not only this response.

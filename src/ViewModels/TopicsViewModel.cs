@@ -73,10 +73,10 @@ namespace ZenriVik.ViewModels
                     TopicsList.Add(new TopicModel
                     {
                         ID = int.Parse(Topicitem.Element("ID").Value),
-                        TitleCN = Topicitem.Element("TitleCN").Value.ToString(),
-                        TitleEN = Topicitem.Element("TitleEN").Value.ToString(),
-                        ImageURL = Topicitem.Element("ImageURL").Value.ToString(),
-                        Description = Topicitem.Element("Description").Value.ToString(),
+                        TitleCN = Topicitem.Element("TitleCN").Value,
+                        TitleEN = Topicitem.Element("TitleEN").Value,
+                        ImageURL = Topicitem.Element("ImageURL").Value,
+                        Description = Topicitem.Element("Description").Value,
                         Sort = int.Parse(Topicitem.Element("Sort").Value)
                     });
                 }
