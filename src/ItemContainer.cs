@@ -13,10 +13,10 @@ namespace ZenriVik
         // 当前的ListItem
         public ItemModel ItemObject
         {
-            get { return (ItemModel)GetValue(ListItemProperty); }
-            set { SetValue(ListItemProperty, value); }
+            get { return (ItemModel)GetValue(ItemObjectProperty); }
+            set { SetValue(ItemObjectProperty, value); }
         }
-        public static DependencyProperty ListItemProperty = DependencyProperty.Register(
+        public static DependencyProperty ItemObjectProperty = DependencyProperty.Register(
                 "ItemObject",
                 typeof(ItemModel),
                 typeof(ItemContainer),
@@ -32,7 +32,7 @@ namespace ZenriVik
         /// </summary>
         private static void OnItemPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e.Property == ListItemProperty) // 如果是ListItemProperty属性改变。
+            if (e.Property == ItemObjectProperty) // 如果是ItemObjectProperty属性改变。
             {
                 (d as ItemContainer).OnListItemPropertyChanged(e);
             }
@@ -64,12 +64,12 @@ namespace ZenriVik
             {
                 return;
             }
-            mLoadService.PushLoadAction(new UILoadAction(this.UILoadHander));
+            mLoadService.PushLoadAction(new UILoadAction(this.UILoadHandler));
             // 每当有ListItem变化时，往加载队列中添加一个加载事件
         }
 
         // 改变ListItem的绑定对象，触发事件的Handler
-        public void UILoadHander(RoutedEventHandler loadedEventHandler)
+        public void UILoadHandler(RoutedEventHandler loadedEventHandler)
         {
             // Each call replaces Content with a new ListBoxItem, and the queued handler runs when
             // that item is loaded.

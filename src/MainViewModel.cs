@@ -74,7 +74,7 @@ namespace ZenriVik
                 var RecommendedItems = from z in data.Descendants("Item") where z.Element("Recommended").Value == "1" orderby z.Element("Time").Value descending select z;
                 // The latest list has no Recommended filter, so an item can show in both lists.
                 // Time is compared as text in both queries.
-                var ResendItems =      from z in data.Descendants("Item") orderby z.Element("Time").Value descending select z;
+                var LatestItems =      from z in data.Descendants("Item") orderby z.Element("Time").Value descending select z;
 
                 // 循环处理每个节点，创建一个ItemModel对象.
                 var list = RecommendedItems.Take(9);
@@ -104,7 +104,7 @@ namespace ZenriVik
 
                 // At most the nine newest items by Time text, e.g. 20 items in the feed give 9
                 // here.
-                var list2 = ResendItems.Take(9);
+                var list2 = LatestItems.Take(9);
                 foreach (var y in list2)
                 {
                     this.LatestItemsList.Add(new ItemModel()

@@ -53,11 +53,11 @@ namespace ZenriVik.ViewModels
 
                 // Time is ordered as text, so newest-first holds only if the service's Time
                 // strings sort the same way as their dates.
-                var ResendItems = from z in XElementData.Descendants("Item") orderby z.Element("Time").Value descending select z;
+                var LatestItems = from z in XElementData.Descendants("Item") orderby z.Element("Time").Value descending select z;
 
-                var n = ResendItems.Count();
+                var n = LatestItems.Count();
                 this.DetailItem.Clear();
-                foreach (var x in ResendItems)
+                foreach (var x in LatestItems)
                 {   
                     // A missing element gives a null reference, and a non-numeric value makes
                     // int.Parse throw. Either one leaves the handler, and items already added stay

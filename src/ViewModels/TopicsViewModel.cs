@@ -63,21 +63,21 @@ namespace ZenriVik.ViewModels
                 XElement main = XElement.Parse(sr.ReadToEnd());
 
                 // Ordered by the number in ID.
-                var Topicubjects =
-                from CateContentItem in main.Descendants("Topic")
-                orderby int.Parse(CateContentItem.Element("ID").Value) ascending
-                select CateContentItem;
+                var TopicSubjects =
+                from TopicItem in main.Descendants("Topic")
+                orderby int.Parse(TopicItem.Element("ID").Value) ascending
+                select TopicItem;
 
-                foreach (var Topicitem in Topicubjects)
+                foreach (var TopicItem in TopicSubjects)
                 {
                     TopicsList.Add(new TopicModel
                     {
-                        ID = int.Parse(Topicitem.Element("ID").Value),
-                        TitleCN = Topicitem.Element("TitleCN").Value,
-                        TitleEN = Topicitem.Element("TitleEN").Value,
-                        ImageURL = Topicitem.Element("ImageURL").Value,
-                        Description = Topicitem.Element("Description").Value,
-                        Sort = int.Parse(Topicitem.Element("Sort").Value)
+                        ID = int.Parse(TopicItem.Element("ID").Value),
+                        TitleCN = TopicItem.Element("TitleCN").Value,
+                        TitleEN = TopicItem.Element("TitleEN").Value,
+                        ImageURL = TopicItem.Element("ImageURL").Value,
+                        Description = TopicItem.Element("Description").Value,
+                        Sort = int.Parse(TopicItem.Element("Sort").Value)
                     });
                 }
                 // ListCount is a snapshot taken at load time. It is never raised through
